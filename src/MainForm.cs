@@ -9,6 +9,7 @@ using System.Xml;
 using System.IO.Ports;
 using System.Timers;
 using Walkietalkie.Class;
+using Walkietalkie.Configure;
 
 namespace Walkietalkie
 {
