@@ -1,0 +1,65 @@
+using System.Linq;
+using System.Windows.Forms;
+using Stubs;
+using Xunit;
+
+namespace Walkietalkie.Tests
+{
+	/// <summary>
+	/// Transfers through the stand-in port and radio (stubs/SerialPort.cs).
+	/// </summary>
+	public class RadioTests : Window
+	{
+		private void Transfer(string button)
+		{
+			Find<Button>(button).PerformClick();
+			Assert.All(Editors, e => Assert.False(e.Enabled));
+			Pump(() => Editors.All(e => e.Enabled), 10);
+		}
+
+		private void SetValues(decimal[] values)
+		{
+			for (int i = 0; i < values.Length; i++)
+				Editors[i].Value = values[i];
+		}
+
+		// ModelA: 20 settings, signed at 3, 11, 17 and 19.
+		private static readonly decimal[] valuesA = { 1, 2, 3, -1, 5, 6, 7, 8, 9, 10, 11, -128, 13, 14, 15, 16, 17, 127, 19, -20 };
+
+		[Fact]
+		public void WriteStoresEachBlockAtItsAddress()
+		{
+			SetValues(valuesA);
+			Transfer("btnWrite");
+			// Three blocks of 8 from F400, the last one partial; -1 is stored as 255.
+			byte[] expected = { 1, 2, 3, 255, 5, 6, 7, 8, 9, 10, 11, 128, 13, 14, 15, 16, 17, 127, 19, 236 };
+			Assert.Equal(expected, Radio.Memory.Skip(0xF400).Take(20));
+		}
+
+		[Fact]
+		public void ReadBringsBackWhatWasWritten()
+		{
+			SetValues(valuesA);
+			Transfer("btnWrite");
+			SetValues(new decimal[20]);
+			Transfer("btnRead");
+			// 255 comes back as -1 in a signed setting.
+			Assert.Equal(valuesA, Editors.Select(e => e.Value));
+		}
+
+		[Fact]
+		public void SingleWireModelWorksOnCom2()
+		{
+			Find<MenuStrip>("menuStrip1").Items["modelToolStripMenuItem"].PerformClick();
+			((ToolStripMenuItem)Find<MenuStrip>("menuStrip1").Items["modelToolStripMenuItem"]).DropDownItems["ModelB"].PerformClick();
+			Ports.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "COM2").PerformClick();
+			decimal[] values = { 21, 22, 23, -4, 25, 26, 27, 28, -9, 30 };
+			SetValues(values);
+			Transfer("btnWrite");
+			Assert.Equal(new byte[] { 21, 22, 23, 252, 25, 26, 27, 28, 247, 30 }, Radio.Memory.Skip(0x120).Take(10));
+			SetValues(new decimal[10]);
+			Transfer("btnRead");
+			Assert.Equal(values, Editors.Select(e => e.Value));
+		}
+	}
+}
