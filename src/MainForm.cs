@@ -81,7 +81,7 @@ namespace Walkietalkie
 		#region 新建，打开，另存为，打印，读，写，设置
 		void btnNew_Click(object sender, EventArgs e)
 		{
-			
+			ReshRegu();
 		}
 		
 		void btnOpen_Click(object sender, EventArgs e)
@@ -96,7 +96,21 @@ namespace Walkietalkie
 		
 		void btnPrint_Click(object sender, EventArgs e)
 		{
-			
+			PrintDocument pd=new PrintDocument();
+			// One line per setting: its label and its value.
+			pd.PrintPage+=(s,pe)=>{
+				for(int i=0;i<regulbl.Count;i++){
+					pe.Graphics.DrawString(regulbl[i].Text+"  "+reguupdn[i].Value,Font,Brushes.Black,50,50+20*i);
+				}
+			};
+			try
+			{
+				pd.Print();
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show(ex.ToString());
+			}
 		}
 		
 		void btnRead_Click(object sender, EventArgs e)
@@ -111,14 +125,15 @@ namespace Walkietalkie
 		
 		void btnSetting_Click(object sender, EventArgs e)
 		{
-			
+			ReflashCom();
+			cmbCom.ShowDropDown();
 		}
 		#endregion
 		
 		#region 退出
 		void exitItem_Click(object sender, EventArgs e)
 		{
-			
+			Close();
 		}
 		#endregion
 		

@@ -17,7 +17,7 @@ namespace Walkietalkie.Tests
 			NumericUpDown[] editors = Editors;
 			Assert.Equal(20, editors.Length);
 			Assert.Equal(20, Find<Panel>("mainpanel").Controls.OfType<Label>().Count());
-			// "Freq Offset|1" is signed, "Squelch|0" is not.
+			// "Freq Shift|1" is signed, "Squelch|0" is not.
 			Assert.Equal(new decimal[] { -128, 127 }, new[] { editors[3].Minimum, editors[3].Maximum });
 			Assert.Equal(new decimal[] { 0, 255 }, new[] { editors[0].Minimum, editors[0].Maximum });
 			string[] ports = Com.GetCom();
