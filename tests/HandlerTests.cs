@@ -23,7 +23,7 @@ namespace Walkietalkie.Tests
 		[Fact]
 		public void ExitClosesTheWindow()
 		{
-			((ToolStripMenuItem)Find<MenuStrip>("menuStrip1").Items["fileItem"]).DropDownItems["exitItem"].PerformClick();
+			Menu("fileItem").DropDownItems["exitItem"].PerformClick();
 			Assert.True(form.IsDisposed);
 		}
 

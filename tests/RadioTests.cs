@@ -50,8 +50,7 @@ namespace Walkietalkie.Tests
 		[Fact]
 		public void SingleWireModelWorksOnCom2()
 		{
-			Find<MenuStrip>("menuStrip1").Items["modelToolStripMenuItem"].PerformClick();
-			((ToolStripMenuItem)Find<MenuStrip>("menuStrip1").Items["modelToolStripMenuItem"]).DropDownItems["ModelB"].PerformClick();
+			Menu("modelToolStripMenuItem").DropDownItems["ModelB"].PerformClick();
 			Ports.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "COM2").PerformClick();
 			decimal[] values = { 21, 22, 23, -4, 25, 26, 27, 28, -9, 30 };
 			SetValues(values);
