@@ -298,7 +298,7 @@ namespace Walkietalkie
 			bool have=false;
 			string[] comlist=Com.GetCom();
 			// The list is rebuilt only when the port names change, so hovering does not reset the
-			// chosen port. After a rebuild the first port is selected.
+			// chosen port. After a rebuild the first port is selected, or none when there is none.
 			if(comlist.Length!=cmbCom.DropDownItems.Count){
 				have=true;
 			}else{
@@ -317,6 +317,8 @@ namespace Walkietalkie
 				if(comlist.Length>0){
 					cmbCom.Text=comlist[0];
 			        port.ComName=cmbCom.Text;
+				}else{
+					port.ComName=null;
 				}
 			}
 		}
@@ -465,7 +467,12 @@ namespace Walkietalkie
 			for(int i=0;i<(regulate.Regudata.Count%regulate.Datalenth==0?regulate.Regudata.Count/regulate.Datalenth:regulate.Regudata.Count/regulate.Datalenth+1);i++){
 				send[1]=(byte)((regulate.Startadr+i*regulate.Datalenth)/256);
 			    send[2]=(byte)((regulate.Startadr+i*regulate.Datalenth)%256);
-			    // Copies Datalenth bytes, or only what is left of writedata for the last block.
+			    // Copies Datalenth bytes, or only what is left of writedata for the last block, whose
+			    // frame is cut to that length so nothing past the last setting is written.
+			    if(writedata.Length-i*regulate.Datalenth<regulate.Datalenth){
+			    	send[3]=(byte)(writedata.Length-i*regulate.Datalenth);
+			    	Array.Resize(ref send,4+send[3]);
+			    }
 			    for(int j=0;j<(writedata.Length-i*regulate.Datalenth>regulate.Datalenth?regulate.Datalenth:writedata.Length-i*regulate.Datalenth);j++){
 			    	send[j+4]=writedata[i*regulate.Datalenth+j];
 			    }
@@ -491,8 +498,10 @@ namespace Walkietalkie
 		
 		private void WriteThread(){
 			// Values are taken before the handshake, so the bytes written are those present when
-			// the write started.
-			GetWriteData();
+			// the write started. The editors are read on the UI thread, through Invoke.
+			Invoke(new Action(()=>{
+			       GetWriteData();
+			    }));
 			shakhand();
 			write();
 			port.sendbyte(agreement.Exitconn);

@@ -11,6 +11,7 @@ namespace System.IO.Ports
 	{
 		private readonly Queue<byte> input = new Queue<byte>();
 		private Stubs.Radio radio;
+		private string portName;
 
 		public SerialPort()
 		{
@@ -23,7 +24,19 @@ namespace System.IO.Ports
 
 		public event SerialDataReceivedEventHandler DataReceived;
 
-		public string PortName { get; set; }
+		/// <summary>
+		/// Like System.dll's port, it can't be set while the port is open.
+		/// </summary>
+		public string PortName
+		{
+			get { return portName; }
+			set
+			{
+				if (IsOpen)
+					throw new InvalidOperationException("'PortName' cannot be set while the port is open.");
+				portName = value;
+			}
+		}
 		public int BaudRate { get; set; }
 		public Parity Parity { get; set; }
 		public StopBits StopBits { get; set; }

@@ -30,10 +30,35 @@ namespace Walkietalkie.Tests
 		public void WriteStoresEachBlockAtItsAddress()
 		{
 			SetValues(valuesA);
+			for (int i = 0xF414; i < 0xF418; i++)
+				Radio.Memory[i] = 0xAA;
 			Transfer("btnWrite");
 			// Three blocks of 8 from F400, the last one partial; -1 is stored as 255.
 			byte[] expected = { 1, 2, 3, 255, 5, 6, 7, 8, 9, 10, 11, 128, 13, 14, 15, 16, 17, 127, 19, 236 };
 			Assert.Equal(expected, Radio.Memory.Skip(0xF400).Take(20));
+			// The partial block writes nothing past the last setting.
+			Assert.Equal(new byte[] { 0xAA, 0xAA, 0xAA, 0xAA }, Radio.Memory.Skip(0xF414).Take(4));
+		}
+
+		[Fact]
+		public void WriteTakesTheValueBeingTyped()
+		{
+			// Two keystrokes leave "42" in the editor's box, not yet committed to its Value.
+			TextBox box = Editors[0].Controls.OfType<TextBox>().Single();
+			box.Text = "4";
+			box.Text = "42";
+			// As on Windows under a debugger, a control touched from another thread throws.
+			Control.CheckForIllegalCrossThreadCalls = true;
+			try
+			{
+				Menu("editItem").DropDownItems["writeToolStripMenuItem"].PerformClick();
+				Pump(() => Editors.All(e => e.Enabled), 10);
+			}
+			finally
+			{
+				Control.CheckForIllegalCrossThreadCalls = false;
+			}
+			Assert.Equal(42, Radio.Memory[0xF400]);
 		}
 
 		[Fact]

@@ -30,7 +30,7 @@ namespace Walkietalkie.Class
         /// Incoming bytes beyond 5000 per exchange are dropped by the handler.
         /// </summary>
         private byte[] receive_buf = new byte[5000];
-        private int reive_count = 0;
+        private volatile int reive_count = 0;
         /// <summary>
         /// True for a two-wire cable with no echo. It is set from linesingle when the port is
         /// opened.
