@@ -55,7 +55,7 @@ namespace Walkietalkie
 		private ToolStripMenuItem readFromRadioToolStripMenuItem;
 		private ToolStripMenuItem portItem;
 		private ToolStripMenuItem helpItem;
-		private ToolStripMenuItem abortToolStripMenuItem;
+		private ToolStripMenuItem aboutToolStripMenuItem;
 		private ToolStripMenuItem modelToolStripMenuItem;
 		private StatusStrip statusStrip1;
 		private ToolStripStatusLabel toolStripStatusLabel1;
@@ -641,7 +641,7 @@ namespace Walkietalkie
 			this.readFromRadioToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.portItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.helpItem = new System.Windows.Forms.ToolStripMenuItem();
-			this.abortToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.aboutToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.modelToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.statusStrip1 = new System.Windows.Forms.StatusStrip();
 			this.toolStripStatusLabel1 = new System.Windows.Forms.ToolStripStatusLabel();
@@ -833,14 +833,14 @@ namespace Walkietalkie
 			// helpItem
 			// 
 			this.helpItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-									this.abortToolStripMenuItem});
+									this.aboutToolStripMenuItem});
 			this.helpItem.Name = "helpItem";
 			resources.ApplyResources(this.helpItem, "helpItem");
 			// 
-			// abortToolStripMenuItem
+			// aboutToolStripMenuItem
 			// 
-			this.abortToolStripMenuItem.Name = "abortToolStripMenuItem";
-			resources.ApplyResources(this.abortToolStripMenuItem, "abortToolStripMenuItem");
+			this.aboutToolStripMenuItem.Name = "aboutToolStripMenuItem";
+			resources.ApplyResources(this.aboutToolStripMenuItem, "aboutToolStripMenuItem");
 			// 
 			// modelToolStripMenuItem
 			// 
