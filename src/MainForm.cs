@@ -247,7 +247,7 @@ namespace Walkietalkie
 		
 		void Model_Click(object sender, EventArgs e)
 		{
-			ToolStripMenuItem item=((ToolStripMenuItem)sender);
+			ToolStripMenuItem item=(ToolStripMenuItem)sender;
 			loadModeSet(item.Text);
             // The choice is saved so the next start loads this model.
             doc.SelectSingleNode("Model").SelectSingleNode("CurModel").InnerText=item.Text;
@@ -453,10 +453,10 @@ namespace Walkietalkie
 					// Setting i sits in block i/Datalenth at offset i%Datalenth+4; the first 4
 					// reply bytes are the frame header. With Datalenth 16, setting 19 is byte 7 of
 					// block 1.
-					reguupdn[i].Value=(sbyte)readdata[(int)i/regulate.Datalenth][i%regulate.Datalenth+4];
+					reguupdn[i].Value=(sbyte)readdata[i/regulate.Datalenth][i%regulate.Datalenth+4];
 				}
 				else{
-					reguupdn[i].Value=readdata[(int)i/regulate.Datalenth][i%regulate.Datalenth+4];
+					reguupdn[i].Value=readdata[i/regulate.Datalenth][i%regulate.Datalenth+4];
 				}
 			}
 		}

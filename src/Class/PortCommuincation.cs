@@ -177,7 +177,7 @@ namespace Walkietalkie.Class
                 {
                     for (int i = 0; i < receive.Count(); i++)
                     {
-                        if (Convert.ToInt32(receive_buf[i]) != Convert.ToInt32(receive[i]))
+                        if (receive_buf[i] != receive[i])
                         {
                             returnflag = true;
                         }
@@ -187,7 +187,7 @@ namespace Walkietalkie.Class
                 {
                     for (int i = send.Count(); i < (receive.Count() + send.Count()); i++)
                     {
-                        if (Convert.ToInt32(receive_buf[i]) != Convert.ToInt32(receive[i - send.Count()]))
+                        if (receive_buf[i] != receive[i - send.Count()])
                         {
                             returnflag = true;
                         }
@@ -225,7 +225,7 @@ namespace Walkietalkie.Class
                 {
                     for (int i = 0; i < receive.Count(); i++)
                     {
-                        if (Convert.ToInt32(receive_buf[i]) != Convert.ToInt32(receive[i]))
+                        if (receive_buf[i] != receive[i])
                         {
                             returnflag = true;
                         }
@@ -233,9 +233,9 @@ namespace Walkietalkie.Class
                 }
                 else
                 {
-                    for (int i = (1); i < (receive.Count() + 1); i++)
+                    for (int i = 1; i < (receive.Count() + 1); i++)
                     {
-                        if (Convert.ToInt32(receive_buf[i]) != Convert.ToInt32(receive[i - 1]))
+                        if (receive_buf[i] != receive[i - 1])
                         {
                             returnflag = true;
                         }
@@ -272,7 +272,7 @@ namespace Walkietalkie.Class
                 {
                     for (int i = 0; i < 1; i++)
                     {
-                        if (Convert.ToInt32(receive_buf[i]) != Convert.ToInt32(receive))
+                        if (receive_buf[i] != receive)
                         {
                             returnflag = true;
                         }
@@ -280,9 +280,9 @@ namespace Walkietalkie.Class
                 }
                 else
                 {
-                    for (int i = (send.Count()); i < (1 + send.Count()); i++)
+                    for (int i = send.Count(); i < (1 + send.Count()); i++)
                     {
-                        if (Convert.ToInt32(receive_buf[i]) != Convert.ToInt32(receive))
+                        if (receive_buf[i] != receive)
                         {
                             returnflag = true;
                         }
