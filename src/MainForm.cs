@@ -418,7 +418,6 @@ namespace Walkietalkie
 			send[0]=agreement.Readhead;
 			send[3]=(byte)regulate.Datalenth;
 			readdata=new List<byte[]>();
-			byte[] reciebyte = new byte[regulate.Datalenth+4];//定义接收数组缓冲区   预计长度
 			
 			// Number of blocks is Count divided by Datalenth, rounded up, so a partial last block
 			// is still fetched. With 20 settings and Datalenth 8 that is 3 blocks. Datalenth must
@@ -428,8 +427,7 @@ namespace Walkietalkie
 				// Startadr 256, Datalenth 16 and i 2, it is 288, sent as 1 and 32.
 				send[1]=(byte)((regulate.Startadr+i*regulate.Datalenth)/256);
 				send[2]=(byte)((regulate.Startadr+i*regulate.Datalenth)%256);
-				reciebyte=port.ReciveMsg(send,regulate.Datalenth+4,port.Timeout);
-				readdata.Add(reciebyte);
+				readdata.Add(port.ReciveMsg(send,regulate.Datalenth+4,port.Timeout));
 			}
 		}
 		private void GetWriteData(){
@@ -440,8 +438,7 @@ namespace Walkietalkie
 				if(reguupdn[i].Minimum==-128){
 					// A signed field goes through sbyte so negatives keep their two's-complement
 					// byte: -1 is written as 255.
-					sbyte sbt=(sbyte)reguupdn[i].Value;
-					writedata[i]=(byte)sbt;
+					writedata[i]=(byte)(sbyte)reguupdn[i].Value;
 				}
 				else
 					writedata[i]=(byte)reguupdn[i].Value;

@@ -298,8 +298,7 @@ namespace Walkietalkie.Class
         public void sendReceiveByte(byte send, byte receive, int timeout)
         {
             reive_count = 0;
-            byte[] sendbyte = new byte[] { send };
-            sendReceiveByte(sendbyte, receive, timeout);
+            sendReceiveByte(new byte[] { send }, receive, timeout);
         }
 
         /// <summary>
