@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Drawing.Printing;
 using System.Windows.Forms;
 using System.Xml;
-using System.IO.Ports;
 using System.Timers;
 using Walkietalkie.Class;
 using Walkietalkie.Configure;

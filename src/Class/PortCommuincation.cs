@@ -1,10 +1,7 @@
-using System;
 using System.Threading;
-using System.Windows.Forms;
 using System.IO.Ports;
 using Walkietalkie.Configure;
 using System.Linq;
-using Walkietalkie.Class;
 
 namespace Walkietalkie.Class
 {
